@@ -301,7 +301,7 @@ namespace KNmAdserBD
         /// <summary>
         /// Recreates the channel first and then replays the login, because a session-mode contract
         /// needs a new session before any other call. A login result of 1 is raised as a
-        /// COMException carrying the service's error text.
+        /// COMException carrying the login's error text.
         /// </summary>
         private void InicializaServer()
         {
@@ -316,20 +316,25 @@ namespace KNmAdserBD
 
         /// <summary>
         /// Storing the arguments before building the channel lets InicializaServer rebuild the same
-        /// endpoint later. The earlier channel is replaced without being closed.
+        /// endpoint later. The earlier channel is aborted, not closed, because after a lost
+        /// connection closing it would fail.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+            {
+                ((System.ServiceModel.IClientChannel)com).Abort();
+            }
             com = new KactusDiscovery.ServiceWrapper<KNmAdserBD.ServiceReference.IKNmAdserWCF>(valueA, valueB).Channel;
         }
 
         #region "Propiedades"
         /// <summary>
         /// The input is stored before the call, so a later reconnect replays it even when this
-        /// login fails. Connection errors and timeouts return 0 with the exception message instead
-        /// of throwing, so callers must check p_txtError as well as the return value.
+        /// login fails. Connection errors and timeouts return 1, as a refused login does, with the
+        /// exception message instead of throwing.
         /// </summary>
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
         {
@@ -350,13 +355,13 @@ namespace KNmAdserBD
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (System.Exception ex)
             {

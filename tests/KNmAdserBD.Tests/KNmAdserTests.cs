@@ -90,13 +90,13 @@ namespace KNmAdserBD.Tests
         }
 
         [Fact]
-        public void ProgramLogin_SesionCaida_DevuelveCeroConElErrorSinLanzar()
+        public void ProgramLogin_SesionCaida_DevuelveUnoConElErrorSinLanzar()
         {
             Login("ana");
             Reiniciar();
             object datos;
             string error;
-            Assert.Equal(0, adser.ProgramLogin(new object[] { "ana", "clave" }, out datos, out error));
+            Assert.Equal(1, adser.ProgramLogin(new object[] { "ana", "clave" }, out datos, out error));
             Assert.False(string.IsNullOrEmpty(error));
             Assert.Equal(0, datos);
         }
