@@ -157,7 +157,7 @@ namespace KNmAdserBD
             object[] vParam;
             if (!(Data is System.DBNull))
             {
-                vParam = ((object[])Data);
+                vParam = (object[])Data;
             }
             else
             {
@@ -488,9 +488,7 @@ namespace KNmAdserBD
             try
             {
                 object[] vDato = (object[])pDataIN;
-                int vRetorna;
-                vRetorna = com.GenerarRMT(vDato);
-                return vRetorna;
+                return com.GenerarRMT(vDato);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -514,12 +512,9 @@ namespace KNmAdserBD
         {
             try
             {
-                {
-                    // The cast requires pDataIN to be an object array; anything else, including
-                    // DBNull, ends as a COMException carrying the InvalidCastException type name.
-                    var withBlock = (object[])pDataIN;
-                    com.AsignaEmpresa(withBlock);
-                }
+                // The cast requires pDataIN to be an object array; anything else, including
+                // DBNull, ends as a COMException carrying the InvalidCastException type name.
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -598,7 +593,7 @@ namespace KNmAdserBD
                 }
                 else
                 {
-                    ((System.ServiceModel.ICommunicationObject)((System.ServiceModel.IClientChannel)com)).Close();
+                    ((System.ServiceModel.IClientChannel)com).Close();
                 }
             }
         }
