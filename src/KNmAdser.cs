@@ -105,9 +105,7 @@ namespace KNmAdserBD
             {
                 Params = "";
             }
-            // Params is never DBNull here, because DBNull was replaced above, so the second check
-            // always passes.
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
             {
                 vParam = (object[])Params;
             }
