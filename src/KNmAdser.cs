@@ -32,8 +32,8 @@ namespace KNmAdserBD
         /// Endpoint arguments kept from the last Set_Appserver call so a lost channel can be
         /// recreated without help from the caller.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
 
         /// <summary>
         /// On a communication error or timeout this logs in again and retries once; a second
@@ -303,7 +303,7 @@ namespace KNmAdserBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             // If ProgramLogin has never run, g_data_in is null, the login is sent null data, and
             // whatever the service returns decides whether this throws.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -319,8 +319,8 @@ namespace KNmAdserBD
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = valueA;
+            g_puerto = valueB;
             if (com != null)
             {
                 ((System.ServiceModel.IClientChannel)com).Abort();
